@@ -83,11 +83,7 @@ namespace PMHelperCommon
         public uint dwPageSize;
         public IntPtr lpMinimumApplicationAddress;
         public IntPtr lpMaximumApplicationAddress;
-        /// <summary>
-        /// Windows declares this as a pointer-sized field, so on a 64-bit process the offsets of
-        /// the fields after it no longer match that layout.
-        /// </summary>
-        public uint dwActiveProcessorMask;
+        public UIntPtr dwActiveProcessorMask;
         public uint dwNumberOfProcessors;
         public uint dwProcessorType;
         

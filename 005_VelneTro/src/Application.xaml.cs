@@ -39,7 +39,7 @@ namespace VelneTro
                     {
                         if (msg.DialogResult.Value)
                         {
-                            if (version == WinVersion.Plain)
+                            if (version == WinVersion.XP)
                             {
                                 PMHelperXP.SysDefaultParaAction.RestoreDefaultScheme();
 
@@ -161,7 +161,7 @@ namespace VelneTro
             #region 操作系统版本检查
             // The app exits only if the dialog returns true. Otherwise it carries on with an
             // unsupported version.
-            if (version1 == WinVersion.Unsupported)
+            if (version1 == WinVersion.UNMATCH)
             {
                 NotifyAlert notify = new NotifyAlert(ErrorCode.WinVersionNotMatch);
                 notify.ShowInTaskbar = false;
@@ -193,13 +193,13 @@ namespace VelneTro
                 {
                     maParam.UpdateParam();
                 }
-                if (version1 == WinVersion.Plain)
+                if (version1 == WinVersion.XP)
                 {
                     PMHelperXP.CommonSystemScheme.EnableHibernation();
                 }
 
                 //删除附加方案
-                if (version1 == WinVersion.Plain && !PMHelperXP.ConfigurationDataPackage.IsUserPackageExist())
+                if (version1 == WinVersion.XP && !PMHelperXP.ConfigurationDataPackage.IsUserPackageExist())
                 {
                     PMHelperXP.ConfigrationCommonAction.DeleteExtraScheme();
                 }

@@ -35,7 +35,7 @@ namespace VelneTro
                 return;
             }
             // Only XP gets PwrSchemeMgmtXP; every other returned value takes PwrSchemeMgmt.
-            if (GetWinVersion.GetOSVersion() == WinVersion.winXP)
+            if (GetWinVersion.GetOSVersion() == WinVersion.XP)
             {
                 PwrSchemeMgmtXP p = new PwrSchemeMgmtXP();
                 this.NavigationService.Navigate(p);

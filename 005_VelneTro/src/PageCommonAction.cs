@@ -60,7 +60,7 @@ namespace VelneTro
 		uint osVer = (uint)GetWinVersion.GetOSVersion();
 
 		// Windows XP gets its own scheme page. Every other version uses the common one.
-		win.Source = new Uri((osVer==(uint)WinVersion.Xp)?
+		win.Source = new Uri((osVer==(uint)WinVersion.XP)?
 			"/PwrSchemeMgmtXp.xaml" : "/PwrSchemeMgmt.xaml",UriKind.Relative);
 
 		win.ShowInTaskbar = true;
@@ -106,7 +106,7 @@ namespace VelneTro
 	// 导航至主窗口
 	public static void NavigateToMainWindow(Page currentPage)
 	{
-	    if (((uint)GetWinVersion.GetOSVersion()) == (uint)WinVersion.Xp)
+	    if (((uint)GetWinVersion.GetOSVersion()) == (uint)WinVersion.XP)
 	    {
 		PwrSchemeMgmtXP xpWin = new PwrSchemeMgmtXP();
 		currentPage.NavigationService.Navigate(xpWin);
@@ -120,7 +120,7 @@ namespace VelneTro
 
 	public static void NavigateToMainWindow(NavigationWindow currentWin)
 	{
-	    if (((uint)GetWinVersion.GetOSVersion()) == (uint)WinVersion.Xp)
+	    if (((uint)GetWinVersion.GetOSVersion()) == (uint)WinVersion.XP)
 	    {
 		PwrSchemeMgmtXP xpWin = new PwrSchemeMgmtXP();
 		currentWin.Navigate(xpWin);
@@ -282,17 +282,17 @@ namespace VelneTro
             {
                 return false; 
             }
-            else if ((uint)GetWinVersion.GetOSVersion() == (uint)WinVersion.Xp)
+            else if ((uint)GetWinVersion.GetOSVersion() == (uint)WinVersion.XP)
             {
                 return false;
             }
-	    CyviVioScheme scheme = new CyviVioScheme(schemeId);
+	    PMHelperVista.CyviVioScheme scheme = new PMHelperVista.CyviVioScheme(schemeId);
 	    if (scheme.SchemeId.Equals(Guid.Empty))
 	    {
 		return false;
 	    }
 
-	    if (CommonSystemScheme.SetCurrentScheme(schemeId))
+	    if (PMHelperVista.CommonSystemScheme.SetCurrentScheme(schemeId))
 	    {
 		// Brightness is applied only after the system accepted the new scheme.
 		AdjustMonitorBrightness(winHost, scheme.ExtendedScheme.BrightnessNomal);

@@ -43,7 +43,7 @@ namespace VelneTro
         {
             if (currentSchemeVista == null)
             {
-                if (osv == WinVersion.Vista || osv == WinVersion.x64)
+                if (osv == WinVersion.VISTA || osv == WinVersion.WINSEVEN)
                 {
                     currentSchemeVista = new CyviVioScheme();
                     currentSchemeVista.ReadCurrent();
@@ -67,7 +67,7 @@ namespace VelneTro
         {
             // Versions other than Vista and x64 take the XP branch; only the Vista path applies
             // brightness.
-            if (osv == WinVersion.Vista || osv == WinVersion.x64)
+            if (osv == WinVersion.VISTA || osv == WinVersion.WINSEVEN)
             {
                 if (currentSchemeVista == null) return;
                 currentSchemeVista.ReadCurrent();

@@ -45,7 +45,7 @@ namespace VelneTro
             #region 电源方案列表
             // XP scheme keys are UInt32 and later versions use Guid. Both become strings, so
             // cbScheme values are always strings on either system.
-            if (osv == WinVersion.WinXP)
+            if (osv == WinVersion.XP)
             {
                 PMHelperXP.CyviVioSchemeAction ysa_XP = new PMHelperXP.CyviVioSchemeAction();
                 Dictionary<string, string> schemeList = new Dictionary<string, string>();
@@ -73,10 +73,10 @@ namespace VelneTro
             // pnlAction0..pnlAction2 panel names, so the keys, enum values and panel suffixes must
             // agree.
             planActionList.Add(0, "关机");
-            planActionList.Add(1, osv == WinVersion.WinXP ? "待机" : "睡眠");
+            planActionList.Add(1, osv == WinVersion.XP ? "待机" : "睡眠");
             // Switching the power scheme is offered on XP only to administrators. Without that
             // right, key 2 is never listed.
-            if (osv != WinVersion.WinXP || Common.IsAdmin())
+            if (osv != WinVersion.XP || Common.IsAdmin())
             {
                 planActionList.Add(2, "切换到电源方案");
             }
@@ -118,10 +118,10 @@ namespace VelneTro
                 rbtnPlanAction.SelectedValue = (int)ytp.PlanActionType;
                 rbtnPlanFrequency.SelectedValue = (int)ytp.PlanFrequency;
 
-                if (ytp.PlanActionType == PlanAction.ChooseScheme)
+                if (ytp.PlanActionType == PlanAction.ActivateScheme)
                 {
                     // 操作系统是否为XP
-                    if (GetWinVersion.GetOSVersion() == WinVersion.WinXP)
+                    if (GetWinVersion.GetOSVersion() == WinVersion.XP)
                     {
                         // XP stores the scheme id as integer text. Parsing and re-formatting it
                         // matches the keys built from UInt32 above, e.g. "03" becomes "3".
@@ -156,7 +156,7 @@ namespace VelneTro
                     // matching the cbWeekDay item order and DayOfWeek.
                     this.cbWeekDay.SelectedIndex = Int32.Parse(ytp.PlanExcuteDate);
                 }
-                if (ytp.PlanFrequency == Frequency.SpecialDay)
+                if (ytp.PlanFrequency == Frequency.SpecialDate)
                 {
                     try
                     {
@@ -229,7 +229,7 @@ namespace VelneTro
 
                 PlanAction planAction = (PlanAction)rbtnPlanAction.SelectedValue;
                 newYtp.PlanActionType = planAction;
-                if (planAction == PlanAction.ChooseScheme)
+                if (planAction == PlanAction.ActivateScheme)
                 {
                     // Only scheme switching stores content; other actions leave PlanActionContent
                     // untouched.
@@ -242,7 +242,7 @@ namespace VelneTro
                 {
                     newYtp.PlanExcuteDate = cbWeekDay.SelectedIndex.ToString();
                 }
-                if (frequency == Frequency.SpecialDay)
+                if (frequency == Frequency.SpecialDate)
                 {
                     // ToShortDateString uses the current culture. It is read back with
                     // DateTime.Parse, so both sides rely on the same culture.
@@ -257,11 +257,11 @@ namespace VelneTro
                     newYtp.NotifyTime = 0;
                 }
                 // These checks only warn; the plan is still created.
-                if (newYtp.PlanFrequency == Frequency.SpecialDay && newYtp.GetExcuteDateTime(DateTime.Now) < DateTime.Now)
+                if (newYtp.PlanFrequency == Frequency.SpecialDate && newYtp.GetExcuteDateTime(DateTime.Now) < DateTime.Now)
                 {
                     PageCommonAction.Alert(this, "计划执行时间已过，该计划将无法执行。");
                 }
-                else  if (newYtp.NotifyTime > 0 && newYtp.PlanFrequency == Frequency.SpecialDay)
+                else  if (newYtp.NotifyTime > 0 && newYtp.PlanFrequency == Frequency.SpecialDate)
                 {
                     DateTime dtNow = DateTime.Now;
                     // Example: now 10:00, reminder 30 minutes, run at 10:20. Then 10:30 > 10:20,
@@ -287,7 +287,7 @@ namespace VelneTro
                 
                 PlanAction planAction = (PlanAction)rbtnPlanAction.SelectedValue;
                 newYtp.PlanActionType = planAction;
-                if (planAction == PlanAction.ChooseScheme)
+                if (planAction == PlanAction.ActivateScheme)
                 {
                     newYtp.PlanActionContent = cbScheme.SelectedValue;
                 }
@@ -298,7 +298,7 @@ namespace VelneTro
                 {
                     newYtp.PlanExcuteDate = cbWeekDay.SelectedIndex.ToString();
                 }
-                if (frequency == Frequency.SpecialDay)
+                if (frequency == Frequency.SpecialDate)
                 {
                     newYtp.PlanExcuteDate = txtActionDate.Date.ToShortDateString();
                 }
@@ -321,11 +321,11 @@ namespace VelneTro
                     newYtp.NotifyTime = 0;
                 }
 
-                if (newYtp.PlanFrequency == Frequency.SpecialDay && newYtp.GetExcuteDateTime(DateTime.Now) < DateTime.Now)
+                if (newYtp.PlanFrequency == Frequency.SpecialDate && newYtp.GetExcuteDateTime(DateTime.Now) < DateTime.Now)
                 {
                     PageCommonAction.Alert(this, "计划执行时间已过，该计划将无法执行。");
                 }
-                else if (newYtp.NotifyTime > 0 && newYtp.PlanFrequency == Frequency.SpecialDay)
+                else if (newYtp.NotifyTime > 0 && newYtp.PlanFrequency == Frequency.SpecialDate)
                 {
                     if (DateTime.Now.AddMinutes(newYtp.NotifyTime) > newYtp.GetExcuteDateTime(DateTime.Now))
                     {
@@ -421,7 +421,7 @@ namespace VelneTro
                         }
                     }
 
-                    if (planDictionary[guid].PlanFrequency == Frequency.SpecialDay)
+                    if (planDictionary[guid].PlanFrequency == Frequency.SpecialDate)
                     {
                         if (txtActionTime.AlarmTime.TimeOfDay == planDictionary[guid].PlanExcuteTime.TimeOfDay)
                         {
@@ -435,7 +435,7 @@ namespace VelneTro
                     }
                 }
             }
-            else if (rbtnPlanFrequency.SelectedValue == (Int32)Frequency.SpecialDay)
+            else if (rbtnPlanFrequency.SelectedValue == (Int32)Frequency.SpecialDate)
             {
                 foreach (Guid guid in planDictionary.Keys)
                 {
@@ -462,7 +462,7 @@ namespace VelneTro
                             }
                         }
                     }
-                    if (planDictionary[guid].PlanFrequency == Frequency.SpecialDay)
+                    if (planDictionary[guid].PlanFrequency == Frequency.SpecialDate)
                     {
                         if (txtActionTime.AlarmTime.TimeOfDay == planDictionary[guid].PlanExcuteTime.TimeOfDay)
                         {
@@ -488,7 +488,7 @@ namespace VelneTro
             pnlEveryWeek.Visibility = rbtnPlanFrequency.SelectedValue == (Int32)Frequency.EveryWeek
                 ? Visibility.Visible : Visibility.Collapsed;
 
-            pnlSpecialDay.Visibility = rbtnPlanFrequency.SelectedValue == (Int32)Frequency.SpecialDay
+            pnlSpecialDay.Visibility = rbtnPlanFrequency.SelectedValue == (Int32)Frequency.SpecialDate
                 ? Visibility.Visible : Visibility.Collapsed;
 
             // The date picker sits in another panel, so it must follow the set-date panel's

@@ -52,7 +52,8 @@ namespace PMHelperVista
 
 		/// <summary>
 		/// Fewer entries than the 3 standard schemes raise FileDestroyedException, and so does a
-		/// file that is missing, cannot be read, or has a wrong prefix or stored length.
+		/// file that is missing or cannot be read; a wrong prefix or stored length gives an empty
+		/// list.
 		/// </summary>
 		public static Dictionary<Guid, SysDefaultParaScheme> LoadDefaultSchemeList()
 		{
@@ -123,6 +124,10 @@ namespace PMHelperVista
 			try
 			{
 				Dictionary<Guid, SysDefaultParaScheme> schemeList = SysDefaultPara.LoadDefaultSchemeList();
+				if (schemeList.Count < 3)
+				{
+					return false;
+				}
 
 				// Repair Windows Scheme
 				foreach (Guid id in schemeList.Keys)

@@ -223,7 +223,7 @@ namespace VelneTro
 	    foreach (Guid planId in planAction.PlanDictionary.Keys)
 	    {
 		CyviVioPlan tempPlan = new CyviVioPlan(planId);
-		if (!tempPlan.PlanId.Equals(Guid.Empty))
+		if (!tempPlan.PlanId.Equals(Guid.Empty) && tempPlan.IsEnabled)
 		{
 		    TimeSpan diffTime = tempPlan.GetExcuteDateTime(DateTime.Now) - DateTime.Now;
 		    if (diffTime.TotalSeconds>=1)

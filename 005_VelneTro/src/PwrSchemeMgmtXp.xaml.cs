@@ -61,6 +61,11 @@ namespace VelneTro
             txtPercent.Text = currentScheme.ExtendedScheme.PwrSavingEffect.ToString() + "%";
 
             LoadSchemeList();
+            WinHost host = PageCommonAction.GetHostWindow();
+            if (host != null)
+            {
+                host.ReloadNotifyMenu();
+            }
             btnActivate.IsEnabled = false;
             btnEdit.IsEnabled = false;
             btnDelete.IsEnabled = false;

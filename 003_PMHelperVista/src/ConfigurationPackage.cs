@@ -13,61 +13,6 @@ namespace PMHelperVista
 		public static string configPackagePath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + @"\configv.lpm";
 		
 		/// <summary>
-		/// Save configuration package to std_path
-		/// </summary>
-		/// <param name="schemeList"></param>
-		/// <returns></returns>
-		public static bool SavePackage(Dictionary<Guid, PackageDataPredefinedScheme> schemeList)
-		{
-			try
-			{
-				DataPackage.WritePackage(configPackagePath, writer => SavePredefinedSchemeList(writer, schemeList));
-				return true;
-			}
-			catch
-			{
-				PMHelperCommon.CommonException.FileAccessDeny("configv.lpm", true);
-				return false;
-			}
-		}
-		
-
-		/// <summary>
-		/// Sub method to save configuration package, Schemes part
-		/// </summary>
-		/// <param name="writer"></param>
-		/// <param name="schemeList"></param>
-		private static void SavePredefinedSchemeList(BinaryWriter writer, Dictionary<Guid, PackageDataPredefinedScheme> schemeList)
-		{
-			writer.Write(schemeList.Count);
-
-			foreach (PackageDataPredefinedScheme value in schemeList.Values)
-			{
-				writer.Write(value.SchemeId.ToString());
-				writer.Write(value.SchemeName);
-				writer.Write(value.RequirePassword);
-				writer.Write(value.DiskOffTime);
-				writer.Write(value.StandByTime);
-				writer.Write(value.HibernateTime);
-				writer.Write(value.DisplayOffTime);
-				writer.Write(value.BrightnessNomal);
-				writer.Write(value.BrightnessIdle);
-				writer.Write(value.MonitorIdleTime);
-				writer.Write(value.ProcessorMax);
-				writer.Write(value.ProcessorMin);
-				writer.Write(value.SchemeIconNormal_None);
-				writer.Write(value.SchemeIconNormal_Mover);
-				writer.Write(value.SchemeIconNormal_Mdown);
-				writer.Write(value.SchemeIconActive_None);
-				writer.Write(value.SchemeIconActive_Mover);
-				writer.Write(value.SchemeIconActive_Mdown);
-				writer.Write(value.TrayIconNormal);
-				writer.Write(value.TrayIconActive);
-			}
-		}
-
-
-		/// <summary>
 		/// Read configuration package; a missing file, a wrong prefix or a length that does not
 		/// match give an empty list, a file that cannot be read raises FileDestroyedException.
 		/// </summary>

@@ -15,41 +15,6 @@ namespace PMHelperVista
 		/// </summary>
 		public static string configPackagePath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName) + @"\SysDefaultParamV.lpm";
 
-		public static bool SavePackage(Dictionary<Guid, SysDefaultParaScheme> schemeList)
-		{
-			try
-			{
-				DataPackage.WritePackage(configPackagePath, writer => SaveDefaultSchemeList(writer, schemeList));
-				return true;
-			}
-			catch
-			{
-				PMHelperCommon.CommonException.FileAccessDeny("SysDefaultParamV.lpm", true);
-				return false;
-			}
-		}
-
-
-		private static void SaveDefaultSchemeList(BinaryWriter writer, Dictionary<Guid, SysDefaultParaScheme> schemeList)
-		{
-			writer.Write(schemeList.Count);
-
-			foreach (SysDefaultParaScheme value in schemeList.Values)
-			{
-				writer.Write(value.SchemeId.ToString());
-				writer.Write(value.SchemeName);
-				writer.Write(value.RequirePassword);
-				writer.Write(value.DiskOffTime);
-				writer.Write(value.StandByTime);
-				writer.Write(value.HibernateTime);
-				writer.Write(value.HibernateEnabled);
-				writer.Write(value.DisplayOffTime);
-				writer.Write(value.ProcessorMax);
-				writer.Write(value.ProcessorMin);
-			}
-		}
-
-
 		/// <summary>
 		/// Fewer entries than the 3 standard schemes raise FileDestroyedException, and so does a
 		/// file that is missing or cannot be read; a wrong prefix or stored length gives an empty

@@ -1,4 +1,0 @@
-using System.Windows;
-
-// The control templates of ResourceDict are in Themes/Generic.xaml of this assembly.
-[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]

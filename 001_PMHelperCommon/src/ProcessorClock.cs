@@ -40,14 +40,14 @@ namespace PMHelperCommon
         /// </summary>
         public ProcessorClock()
         {
-            // Any failure here, including a missing settings file, is swallowed, so the clocks
-            // keep whatever values were set before it, zero if none.
+            // Any failure here, including a missing settings file, is swallowed; the lowest clock
+            // then falls back to five percent of the highest clock read so far.
             try
             {
                 int nProcessorNumber = GetProcessorNumber();
                 // The output buffer must hold one PROCESSOR_POWER_INFORMATION per processor; a
-                // smaller buffer makes the call fail. Counts other than 1, 2, 3, 4 and 6 leave
-                // current and highest clock at zero.
+                // smaller buffer makes the call fail. Counts other than 1, 2, 3, 4 and 6 get a
+                // buffer sized from the count.
                 switch (nProcessorNumber)
                 {
                     case 1:
@@ -87,7 +87,6 @@ namespace PMHelperCommon
                         System.Runtime.InteropServices.Marshal.FreeCoTaskMem(usProcessorInfo3);
                         break;
                     case 5:
-                        break;
                     case 6:
                         IntPtr usProcessorInfo4 = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(System.Runtime.InteropServices.Marshal.SizeOf(typeof(Processor_Info6)));
                         NativeMethod.CallNtPowerInformation((uint)POWER_INFORMATION_LEVEL.ProcessorInformation, IntPtr.Zero, 0, usProcessorInfo4, (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(Processor_Info6)));
@@ -97,6 +96,13 @@ namespace PMHelperCommon
                         System.Runtime.InteropServices.Marshal.FreeCoTaskMem(usProcessorInfo4);
                         break;
                     default:
+                        int nBufferSize = nProcessorNumber * System.Runtime.InteropServices.Marshal.SizeOf(typeof(PROCESSOR_POWER_INFORMATION));
+                        IntPtr usProcessorInfoN = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(nBufferSize);
+                        NativeMethod.CallNtPowerInformation((uint)POWER_INFORMATION_LEVEL.ProcessorInformation, IntPtr.Zero, 0, usProcessorInfoN, (uint)nBufferSize);
+                        PROCESSOR_POWER_INFORMATION sProcessorInfoN = (PROCESSOR_POWER_INFORMATION)System.Runtime.InteropServices.Marshal.PtrToStructure(usProcessorInfoN, typeof(PROCESSOR_POWER_INFORMATION));
+                        currentClock = (int)sProcessorInfoN.CurrentMhz;
+                        maxClock = (int)sProcessorInfoN.MaxMhz;
+                        System.Runtime.InteropServices.Marshal.FreeCoTaskMem(usProcessorInfoN);
                         break;
                 }
 
@@ -148,13 +154,14 @@ namespace PMHelperCommon
             }
             catch
             {
+                minClock = (int)(maxClock * 0.05);
             }
         }
 
         /// <summary>
         /// Returns the first child whose attribute value is contained in attrValue, not equal to
-        /// it, so a short attribute such as an empty one matches many strings. A child without the
-        /// attribute ends the search with false, since the null access is caught.
+        /// it, so a short attribute such as an empty one matches many strings. Children without
+        /// the attribute, such as comments, are skipped.
         /// </summary>
         private bool GetChildNodeByAttribute(XmlNode parentNode, string attrKey, string attrValue, out XmlNode childNode)
         {
@@ -166,7 +173,7 @@ namespace PMHelperCommon
             {
                 foreach (XmlNode node in parentNode.ChildNodes)
                 {
-                    if (attrValue.Contains(node.Attributes[attrKey].Value))
+                    if (node.Attributes != null && node.Attributes[attrKey] != null && attrValue.Contains(node.Attributes[attrKey].Value))
                     {
                         childNode = node;
                         return true;

@@ -6,9 +6,8 @@
  *
  * One machine's schemes, kept in memory for the process: at first use the six standard
  * Windows XP schemes, under their names on Chinese Windows XP, at indexes 0 to 5, scheme 0
- * active. Policies are kept as the bytes the caller hands in, sized to the managed structures
- * of PowerStructure.cs (POWER_POLICY 152 bytes, MACHINE_PROCESSOR_POWER_POLICY 164 bytes, as
- * Marshal.SizeOf gives them).
+ * active. Policies are kept as the bytes the caller hands in, in the Windows layouts
+ * (POWER_POLICY 144 bytes, MACHINE_PROCESSOR_POWER_POLICY 156 bytes).
  */
 #include <stdint.h>
 #include <string.h>
@@ -34,17 +33,15 @@ typedef struct {
 typedef struct {
     uint32_t Revision, MinSleepAc, MinSleepDc, ReducedLatencySleepAc, ReducedLatencySleepDc;
     uint32_t DozeTimeoutAc, DozeTimeoutDc, DozeS4TimeoutAc, DozeS4TimeoutDc;
-    uint32_t MinThrottleAc, MinThrottleDc;
-    uint8_t pad1[2];
+    uint8_t MinThrottleAc, MinThrottleDc, pad1[2];
     POWER_ACTION_POLICY OverThrottledAc, OverThrottledDc;
 } MACHINE_POWER_POLICY;
 
 typedef struct { USER_POWER_POLICY user; MACHINE_POWER_POLICY machine; } POWER_POLICY;
 
-/* DynamicThrottle is a 4-byte enum in the managed mirror, so each policy is 80 bytes there. */
 typedef struct {
-    uint32_t Revision, DynamicThrottle;
-    uint8_t Spare[3];
+    uint32_t Revision;
+    uint8_t DynamicThrottle, Spare[3];
     uint32_t bitvector1, PolicyCount;
     uint8_t Policy[3][20];
 } PROCESSOR_POWER_POLICY;
@@ -54,8 +51,8 @@ typedef struct {
     PROCESSOR_POWER_POLICY ProcessorPolicyAc, ProcessorPolicyDc;
 } MACHINE_PROCESSOR_POWER_POLICY;
 
-_Static_assert(sizeof(POWER_POLICY) == 152, "POWER_POLICY as PowerStructure.cs lays it out");
-_Static_assert(sizeof(MACHINE_PROCESSOR_POWER_POLICY) == 164, "MACHINE_PROCESSOR_POWER_POLICY as PowerStructure.cs lays it out");
+_Static_assert(sizeof(POWER_POLICY) == 144, "POWER_POLICY as Windows lays it out");
+_Static_assert(sizeof(MACHINE_PROCESSOR_POWER_POLICY) == 156, "MACHINE_PROCESSOR_POWER_POLICY as Windows lays it out");
 
 typedef int (*PWRSCHEMESENUMPROC)(uint32_t index, uint32_t nameSize, uint16_t *name,
                                   uint32_t descSize, uint16_t *desc, POWER_POLICY *policy, uint32_t lParam);

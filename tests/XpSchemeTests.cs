@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using PMHelperCommon;
 using PMHelperXP;
 using Xunit;
@@ -59,11 +60,34 @@ public class XpSchemeTests
         Assert.Equal("XP test 2", written.InternalScheme.SchemeName);
         Assert.Equal(new[] { 120, 600, 900, 1800 }, Times(written.InternalScheme));
         Assert.Equal(PowerEnum.Process_Throttle.PO_THROTTLE_NONE, written.InternalScheme.ProcessorState);
+        Assert.True(CommonSystemScheme.SetProcessorState(id, PowerEnum.Process_Throttle.PO_THROTTLE_DEGRADE));
+        Assert.True(CommonSystemScheme.WriteProcessorScheme(id, CommonSystemScheme.GetProcessorScheme(id)));
 
         Assert.True(written.Delete());
         Assert.False(new CyviVioSchemeAction().SchemeDictionary.ContainsKey((uint)id));
         Assert.Equal(-1, new CyviVioScheme(id).SchemeId);
         Assert.False(new CommonPackageScheme().SchemeDictionary.ContainsKey(id));
+
+        // A system scheme with no package entry yet keeps its package settings once written.
+        SystemScheme plain = new SystemScheme();
+        plain.SchemeName = "XP no package";
+        Assert.True(plain.Create());
+        CyviVioScheme edited = new CyviVioScheme(plain.SchemeID);
+        edited.ExtendedScheme.WakeupPasswordRequired = false;
+        Assert.True(edited.Write());
+        Assert.Equal(plain.SchemeID, new CyviVioScheme(plain.SchemeID).ExtendedScheme.SchemeId);
+        Assert.False(new CyviVioScheme(plain.SchemeID).ExtendedScheme.WakeupPasswordRequired);
+        Assert.True(edited.Delete());
+    }
+
+    // The policies are handed to powrprof.dll as bytes, so they must take the Windows sizes.
+    [Fact]
+    public void PolicyStructuresHaveTheWindowsSizes()
+    {
+        Assert.Equal(144, Marshal.SizeOf(typeof(PowerStructure.POWER_POLICY)));
+        Assert.Equal(156, Marshal.SizeOf(typeof(PowerStructure.MACHINE_PROCESSOR_POWER_POLICY)));
+        Assert.Equal(192, Marshal.SizeOf(typeof(PowerStructure.GLOBAL_POWER_POLICY)));
+        Assert.Equal(232, Marshal.SizeOf(typeof(PowerStructure.SYSTEM_POWER_POLICY)));
     }
 
     [Fact]
@@ -82,6 +106,12 @@ public class XpSchemeTests
         Assert.Equal((int)free, scheme.SchemeID);
         Assert.Equal(before.Count + 1, new CyviVioSchemeAction().SchemeDictionary.Count);
         Assert.True(scheme.Delete());
+
+        // The stand-in holds 256 schemes, so a write past them fails as a refused system write.
+        SystemScheme refused = new SystemScheme();
+        refused.SchemeID = 300;
+        refused.SchemeName = "XP refused";
+        Assert.False(refused.Create());
     }
 
     // Hibernate counts from the start of idle; standby 0 makes the idle action hibernate at once.
@@ -188,6 +218,8 @@ public class XpSchemeTests
         }
         Assert.Equal(0u, CommonSystemScheme.GetCurrentSchemeId());
         Assert.False(Directory.Exists(PackagePath.SchemePackageFolder));
+        // Without a package folder, as when the user never saved one, it still succeeds.
+        Assert.True(SysDefaultParaAction.RestoreDefaultScheme());
     }
 
     [Fact]
@@ -196,6 +228,14 @@ public class XpSchemeTests
         CyviVioScheme scheme = NewScheme("XP saving", 60, 120, 300, 0, PowerEnum.Process_Throttle.PO_THROTTLE_ADAPTIVE);
         int shortTimes = new CyviVioScheme(scheme.SchemeId).ExtendedScheme.PwrSavingEffect;
         Assert.InRange(shortTimes, 1, 100);
+
+        // The estimate covers one hour, so standby after two hours saves as much as after one.
+        scheme.InternalScheme.StandbyTimeout = 3600;
+        Assert.True(scheme.Write());
+        int oneHour = new CyviVioScheme(scheme.SchemeId).ExtendedScheme.PwrSavingEffect;
+        scheme.InternalScheme.StandbyTimeout = 7200;
+        Assert.True(scheme.Write());
+        Assert.Equal(oneHour, new CyviVioScheme(scheme.SchemeId).ExtendedScheme.PwrSavingEffect);
 
         scheme.InternalScheme.DisplayTimeout = 0;
         scheme.InternalScheme.DiskTimeout = 0;

@@ -96,7 +96,7 @@ namespace PMHelperXP
             {
                 return PowerEnum.Process_Throttle.PO_THROTTLE_ADAPTIVE;
             }
-            return mpro.ProcessorPolicyAc.DynamicThrottle;
+            return (PowerEnum.Process_Throttle)mpro.ProcessorPolicyAc.DynamicThrottle;
 
         }
 
@@ -111,9 +111,9 @@ namespace PMHelperXP
             {
                 return false;
             }
-            mpro.ProcessorPolicyAc.DynamicThrottle = state;
-            mpro.ProcessorPolicyDc.DynamicThrottle = state;
-            return PowerMethod.WriteProcessorPwrScheme((UInt32)schemeId, ref mpro) == 0;
+            mpro.ProcessorPolicyAc.DynamicThrottle = (Byte)state;
+            mpro.ProcessorPolicyDc.DynamicThrottle = (Byte)state;
+            return PowerMethod.WriteProcessorPwrScheme((UInt32)schemeId, ref mpro) != 0;
         }
 
 
@@ -127,7 +127,7 @@ namespace PMHelperXP
         public static Boolean WriteProcessorScheme(Int32 schemeId, PowerStructure.MACHINE_PROCESSOR_POWER_POLICY mpro)
         {
             UInt32 ret = PowerMethod.WriteProcessorPwrScheme((UInt32)schemeId, ref mpro);
-            Boolean result = ret == 0 ? true : false;
+            Boolean result = ret != 0 ? true : false;
             return result;
         }
 

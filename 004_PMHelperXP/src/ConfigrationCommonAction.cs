@@ -36,8 +36,8 @@ namespace PMHelperXP
 						scheme.InternalScheme.DiskTimeout = data.DiskOffTime;
 						scheme.InternalScheme.StandbyTimeout = data.StandByTime;
 						scheme.InternalScheme.HibernateTimeout = data.HibernateTime;
-                        // Hibernation is enabled only when the configured hibernate time is 0.
-                        scheme.InternalScheme.HibernateEnabled = (data.HibernateTime == 0) ? true : false;
+                        // Hibernation is enabled only when the configured hibernate time is positive.
+                        scheme.InternalScheme.HibernateEnabled = (data.HibernateTime > 0) ? true : false;
 						scheme.InternalScheme.DisplayTimeout = data.DisplayOffTime;
 						scheme.InternalScheme.ProcessorState = data.ProcessorState;
 

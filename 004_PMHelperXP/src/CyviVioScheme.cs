@@ -58,7 +58,9 @@ namespace PMHelperXP
 
         /// <summary>
         /// Reloads both parts from schemeId and takes the id back from the system part, so a
-        /// missing scheme leaves -1 here too. IsActive compares this id with the active scheme id.
+        /// missing scheme leaves -1 here too. The package part takes the same id, so a scheme with
+        /// no package entry yet is stored under its own id when written. IsActive compares this id
+        /// with the active scheme id.
         /// </summary>
         public Boolean Read()
         {
@@ -66,6 +68,7 @@ namespace PMHelperXP
             extendedScheme = new PackageScheme(schemeId);
             internalScheme = new SystemScheme(schemeId);
             schemeId = internalScheme.SchemeID;
+            extendedScheme.SchemeId = schemeId;
             isActive = schemeId == (long)CommonSystemScheme.GetCurrentSchemeId();
             if (schemeId < 0)
             {
@@ -111,7 +114,7 @@ namespace PMHelperXP
             bool result = true;
             extendedScheme.PwrSavingEffect = this.CalculatePwrSavingEffect();
             result = extendedScheme.Write();
-            result = internalScheme.Write();
+            result = internalScheme.Write() && result;
 
             if (isActive)
             {
@@ -144,8 +147,9 @@ namespace PMHelperXP
                 return 0;
             }
             double currentPwrCost = 0;
-            // A zero timeout counts as a full hour, here and for display and disk below.
-            int standbyTimeout = this.internalScheme.StandbyTimeout == 0 ? 3600 : this.internalScheme.StandbyTimeout;
+            // A zero timeout, or one past the hour, counts as a full hour, here and for display and
+            // disk below.
+            int standbyTimeout = Math.Min(3600, this.internalScheme.StandbyTimeout == 0 ? 3600 : this.internalScheme.StandbyTimeout);
             //主板
             currentPwrCost += pwrCost.MainBoard * standbyTimeout;
             //CPU            

@@ -254,8 +254,11 @@ namespace PMHelperXP
 				// Remove password				
 				CommonSystemScheme.SystemResumePassword(true);
 
-				// remove package folder
-				Directory.Delete(PackagePath.SchemePackageFolder, true);
+				// remove package folder, if the user ever saved one
+				if (Directory.Exists(PackagePath.SchemePackageFolder))
+				{
+					Directory.Delete(PackagePath.SchemePackageFolder, true);
+				}
 
 				return true;
 			}

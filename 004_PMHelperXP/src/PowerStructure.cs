@@ -32,7 +32,10 @@ namespace PMHelperXP
         {
             public uint Revision;
 
-            public PowerEnum.Process_Throttle DynamicThrottle;
+            /// <summary>
+            /// A PowerEnum.Process_Throttle value, held in one byte as in the native UCHAR.
+            /// </summary>
+            public Byte DynamicThrottle;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public byte[] Spare;
 
@@ -45,7 +48,7 @@ namespace PMHelperXP
             public uint DisableCStates
             {
                 get { return bitvector1 & 0x01; }
-                set { bitvector1 |= value; }
+                set { bitvector1 = (bitvector1 & 0xFFFFFFFE) | (value & 0x01); }
             }
             //ULONG Reserved : 31;
             public uint Reserved
@@ -86,13 +89,13 @@ namespace PMHelperXP
             public uint AllowDemotion
             {
                 get { return ((bitvector1 & 0x01)); }
-                set { bitvector1 |= value; }
+                set { bitvector1 = (bitvector1 & 0xFFFFFFFE) | (value & 0x01); }
             }
             //ULONG AllowPromotion : 1;              // 1 indicates to enable promotion
             public uint AllowPromotion
             {
                 get { return ((bitvector1 & 0x02) / 2); }
-                set { bitvector1 |= (value * 2); }
+                set { bitvector1 = (bitvector1 & 0xFFFFFFFD) | ((value & 0x01) * 2); }
             }
             //ULONG Reserved : 30;
             public uint Reserved
@@ -173,8 +176,8 @@ namespace PMHelperXP
          * ULONG DozeTimeoutDc; 
          * ULONG DozeS4TimeoutAc; 
          * ULONG DozeS4TimeoutDc; 
-         * ULONG MinThrottleAc; 
-         * ULONG MinThrottleDc; 
+         * UCHAR MinThrottleAc; 
+         * UCHAR MinThrottleDc; 
          * UCHAR pad1[2]; 
          * POWER_ACTION_POLICY OverThrottledAc; 
          * POWER_ACTION_POLICY OverThrottledDc; 
@@ -195,8 +198,8 @@ namespace PMHelperXP
             /// </summary>
             public UInt32 DozeS4TimeoutAc;
             public UInt32 DozeS4TimeoutDc;
-            public UInt32 MinThrottleAc;
-            public UInt32 MinThrottleDc;
+            public Byte MinThrottleAc;
+            public Byte MinThrottleDc;
             /// <summary>
             /// Two padding bytes as in the native pad1[2]; they keep OverThrottledAc at the native
             /// offset.
@@ -251,6 +254,7 @@ namespace PMHelperXP
         } SYSTEM_POWER_LEVEL, *PSYSTEM_POWER_LEVEL;*/
         public struct SYSTEM_POWER_LEVEL
         {
+            [MarshalAs(UnmanagedType.U1)]
             public Boolean Enable;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public Byte[] Spare;
@@ -282,15 +286,17 @@ namespace PMHelperXP
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public SYSTEM_POWER_LEVEL[] DischargePolicy;
             public UInt32 VideoTimeout;
+            [MarshalAs(UnmanagedType.U1)]
             public Boolean VideoDimDisplay;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
             public UInt32[] VideoReserved;
             public UInt32 SpindownTimeout;
 
+            [MarshalAs(UnmanagedType.U1)]
             public Boolean OptimizeForPower;
-            public UInt32 FanThrottleTolerance;
-            public UInt32 ForcedThrottle;
-            public UInt32 MinThrottle;
+            public Byte FanThrottleTolerance;
+            public Byte ForcedThrottle;
+            public Byte MinThrottle;
             public POWER_ACTION_POLICY OverThrottled;
         };
         public struct USER_POWER_POLICY

@@ -174,6 +174,11 @@ namespace PMHelperXP
             {
                 schemeName = scheme.SchemeDictionary[(uint)this.SchemeID];
             }
+            else
+            {
+                this.schemeID = -1;
+                return false;
+            }
             this.displayTimeout = (Int32)pwrPolicy.user.VideoTimeoutAc;
             this.diskTimeout = (Int32)pwrPolicy.user.SpindownTimeoutAc;
             // Same mapping as in the policy constructor.
@@ -244,7 +249,10 @@ namespace PMHelperXP
             }
             pwrPolicy.user.ForcedThrottleAc = (Byte)100;
             pwrPolicy.user.ForcedThrottleDc = (Byte)100;
-            PowerMethod.WritePwrScheme(ref id, schemeName, schemeDesc, ref pwrPolicy);
+            if (!PowerMethod.WritePwrScheme(ref id, schemeName, schemeDesc, ref pwrPolicy))
+            {
+                return false;
+            }
             // The index actually written is read back from WritePwrScheme.
             this.SchemeID = (Int32)(id);
             // Processor throttling is kept in a separate policy. It is written after the scheme so
@@ -299,7 +307,10 @@ namespace PMHelperXP
             pwrPolicy.user.ForcedThrottleAc = (Byte)100;
             pwrPolicy.user.ForcedThrottleDc = (Byte)100;
             UInt32 id = (UInt32)this.schemeID;
-            PowerMethod.WritePwrScheme(ref id, schemeName, schemeDesc, ref pwrPolicy);
+            if (!PowerMethod.WritePwrScheme(ref id, schemeName, schemeDesc, ref pwrPolicy))
+            {
+                return false;
+            }
             CommonSystemScheme.SetProcessorState(schemeID, processorState);
             return true;
         }

@@ -71,6 +71,7 @@ namespace VelneTro
                     if (!Common.IsUserMode())
                     {
                         Application.Current.Shutdown();
+                        return;
                     }
                     WriteLog.WritePlanAction("启动");
                 }

@@ -144,7 +144,7 @@ namespace VelneTro
         {
             if (schemeId <= -1) return;
             CyviVioScheme scheme = new CyviVioScheme(schemeId);
-            if (scheme.SchemeId < -1) return;
+            if (scheme.SchemeId < 0) return;
             if (!scheme.ExtendedScheme.IsPreDefined) return;
 
             PackageDataPredefinedScheme predefined = ConfigrationCommonAction.GetPreDefinedScheme(schemeId);
@@ -212,7 +212,7 @@ namespace VelneTro
                 cyvivioScheme.InternalScheme.DisplayTimeout = timeDisplayOff.TimeValue * 60;
                 cyvivioScheme.InternalScheme.DiskTimeout = timeDiskOff.TimeValue * 60;
                 cyvivioScheme.InternalScheme.StandbyTimeout = timeStandby.TimeValue * 60;
-                cyvivioScheme.InternalScheme.HibernateEnabled = (timeHibernate.TimeValue == 0);
+                cyvivioScheme.InternalScheme.HibernateEnabled = (timeHibernate.TimeValue > 0);
                 cyvivioScheme.InternalScheme.HibernateTimeout = timeHibernate.TimeValue * 60;
                 cyvivioScheme.ExtendedScheme.WakeupPasswordRequired = cbxRequirePassword.IsChecked.Value;
                 cyvivioScheme.InternalScheme.ProcessorState = (PowerEnum.Process_Throttle)rbtnProcessorState.SelectedValue;
@@ -262,7 +262,7 @@ namespace VelneTro
                 scheme.InternalScheme.DisplayTimeout = timeDisplayOff.TimeValue * 60;
                 scheme.InternalScheme.DiskTimeout = timeDiskOff.TimeValue * 60;
                 scheme.InternalScheme.StandbyTimeout = timeStandby.TimeValue * 60;
-                scheme.InternalScheme.HibernateEnabled = (timeHibernate.TimeValue == 0);
+                scheme.InternalScheme.HibernateEnabled = (timeHibernate.TimeValue > 0);
                 scheme.InternalScheme.HibernateTimeout = timeHibernate.TimeValue * 60;
                 // Some schemes have no extended data, so it is created here to hold the password
                 // flag.

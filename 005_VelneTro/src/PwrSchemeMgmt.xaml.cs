@@ -46,6 +46,8 @@ namespace VelneTro
                 new System.ComponentModel.SortDescription("IsPredefined", System.ComponentModel.ListSortDirection.Descending));
             listScheme.Items.GroupDescriptions.Add(groupDescription);
             listScheme.ItemsSource = schemeList;
+            // The list is reloaded each time the page is shown, after OnApplyTemplate.
+            this.Loaded += delegate { RefreshCurrentPage(); };
         }
 
         private void LoadSchemeList()
@@ -80,8 +82,7 @@ namespace VelneTro
         protected override void OnRender(DrawingContext drawingContext)
         {
             base.OnRender(drawingContext);
-            // This runs on every render. The page count comes from the items currently shown, and
-            // after that RefreshCurrentPage reloads the scheme list.
+            // This runs on every render. The page count comes from the items currently shown.
             ReloadPageProperties();
 
             duration = new Duration(TimeSpan.FromMilliseconds(500));
@@ -89,7 +90,6 @@ namespace VelneTro
             if (schemeList.Count < 6) {
                 btnCreate.IsEnabled = true;
             }
-            RefreshCurrentPage();
         }
 
         private void ReloadPageProperties()

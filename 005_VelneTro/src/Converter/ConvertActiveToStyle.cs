@@ -12,8 +12,8 @@ namespace VelneTro.Converter
             bool isActive = System.Convert.ToBoolean(value);
             if (isActive == false)
             {
-                // Returns the literal text "{x:Null}", not a null reference.
-                return "{x:Null}";
+                // No background for an inactive scheme.
+                return null;
             }
             else
             {

@@ -22,7 +22,8 @@ namespace VelneTro.MiniWindow
             timerClockRemain.Interval = TimeSpan.FromSeconds(30);
             timerClockRemain.IsEnabled = true;
             timerClockRemain.Tick += new EventHandler(timerClockRemain_Tick);
-
+            // Closing the window any other way, such as with Alt+F4, stops the timer too.
+            this.Closed += delegate { timerClockRemain.Stop(); };
 
             ytp = new CyviVioPlan(planId);
             // For an unknown plan the text and limits stay at their defaults, and OK saves

@@ -20,7 +20,8 @@ namespace VelneTro.MiniWindow
             timerClockRemain.Interval = new TimeSpan(0, 0, 5);
             timerClockRemain.IsEnabled = true;
             timerClockRemain.Tick += new EventHandler(timerClockRemain_Tick);
-           
+            // Closing the window any other way, such as with Alt+F4, stops the timer too.
+            this.Closed += delegate { timerClockRemain.Stop(); };
         }
 
         void timerClockRemain_Tick(object sender, EventArgs e)

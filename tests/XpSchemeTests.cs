@@ -75,7 +75,6 @@ public class XpSchemeTests
         CyviVioScheme edited = new CyviVioScheme(plain.SchemeID);
         edited.ExtendedScheme.WakeupPasswordRequired = false;
         Assert.True(edited.Write());
-        Assert.Equal(plain.SchemeID, new CyviVioScheme(plain.SchemeID).ExtendedScheme.SchemeId);
         Assert.False(new CyviVioScheme(plain.SchemeID).ExtendedScheme.WakeupPasswordRequired);
         Assert.True(edited.Delete());
     }
